@@ -1,5 +1,6 @@
 using System;
 using Assets.Scripts.UI;
+using Jell.Shared;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -49,6 +49,10 @@ public class ScoreGainIndicator : MonoBehaviour
             GameLogic.CaughtFishMatch += OnCaughtFishMatch;
             GameLogic.FishCleared += OnFishCleared;
         }
+        else
+        {
+            PigeonSpawner.instance.LevelCompleted += OnLevelUp;
+        }
     }
 
     private void OnDestroy()
@@ -57,6 +61,10 @@ public class ScoreGainIndicator : MonoBehaviour
         {
             GameLogic.CaughtFishMatch -= OnCaughtFishMatch;
             GameLogic.FishCleared -= OnFishCleared;
+        }
+        else if (PigeonSpawner.instance != null)
+        {
+            PigeonSpawner.instance.LevelCompleted -= OnLevelUp;
         }
 
         if (FishSpawner.instance == null)

@@ -305,6 +305,9 @@ namespace Assets.Game.Scripts.Entities
 
 		public void Die()
 		{
+			if (IsDead)
+				return;
+			IsDead = true;
 			Died.Invoke();
 		}
 	}

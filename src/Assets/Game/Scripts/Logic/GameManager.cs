@@ -7,6 +7,7 @@ using Assets.Game.Scripts.Logic;
 using Assets.Game.Scripts.UI;
 using Assets.Scripts.Managers;
 using Assets.Scripts.UI;
+using Jell.Shared;
 using UnityEngine;
 
 namespace Assets.Game.Scripts.Logic

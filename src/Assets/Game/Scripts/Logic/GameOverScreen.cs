@@ -1,4 +1,5 @@
 using Assets.Scripts.UI;
+using Jell.Shared;
 using UnityEngine;
 
 namespace Assets.Game.Scripts.Logic

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WaitForSecondsRealTime : WaitForSecondsRealtime
+{
+    public WaitForSecondsRealTime(float time) : base(time)
+    {
+    }
+}

@@ -130,8 +130,11 @@ namespace UnityEngine
                     go.Components.OfType<MonoBehaviour>().ToList().ForEach(b => b.Deactivated());
             }
             _activeSelf = value;
-            if (value)
-                Host.Awaken(Tree());
+            if (!value)
+                return;
+            foreach (var go in Tree().Where(g => g.activeInHierarchy).ToList())
+                go.Components.OfType<MonoBehaviour>().Where(b => b.Awoken && b.enabled).ToList().ForEach(b => Host.Send(b, "OnEnable"));
+            Host.Awaken(Tree());
         }
 
         internal IEnumerable<GameObject> Tree()

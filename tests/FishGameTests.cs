@@ -272,7 +272,7 @@ public class FishGameTests
         for (var i = 0; i < 8; i++)
         {
             var angle = i * Mathf.PI / 4f;
-            var world = (p + q) / 2f + along * ((q - p).magnitude / 2f + 1f) * Mathf.Cos(angle) + across * 1.2f * Mathf.Sin(angle);
+            var world = (p + q) / 2f + along * ((q - p).magnitude / 2f + 1f) * MathF.Cos(angle) + across * 1.2f * Mathf.Sin(angle);
             var point = Camera.main.WorldToScreenPoint(world);
             commands.Add((i == 0 ? "down " : "move ") + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
         }

@@ -217,7 +217,7 @@ public class PigeonGameTests
         Assert.Equal(1f, AudioListener.volume);
         Assert.Equal("SoundOn", Named("SoundButton").GetComponent<Image>().sprite.name);
 
-        Assert.Contains("Application.OpenURL: https://www.facebook.com/pigeonsgame", Log("click RateUsButton"));
+        Assert.Contains("Application.OpenURL: https://example.com/pigeon-game", Log("click RateUsButton"));
 
         Play.Do("down 540 600", "up");
         Assert.False(Shown("LobbyButtons"));

@@ -356,11 +356,6 @@ namespace UnityEngine
             PendingKey = KeyCode.None;
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && Pressed;
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && _down;

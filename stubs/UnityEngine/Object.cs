@@ -293,7 +293,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
@@ -358,11 +358,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return Children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return Children.ToList().GetEnumerator();
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)

@@ -103,7 +103,7 @@ namespace UnityEngine
             Time.frameCount++;
             Input.NextFrame();
 
-            foreach (var b in Behaviours().Where(b => b.Awoken && !b.Started))
+            foreach (var b in Behaviours().Where(b => b.Awoken))
             {
                 if (b.isActiveAndEnabled && !b.Started)
                 {

@@ -177,6 +177,14 @@ public class PigeonGameTests
         Assert.NotNull(Play.Find<Tutorial>());
         Assert.False(Shown("GameUI"));
         Assert.Empty(Object.FindObjectsOfType<Pigeon>());
+
+        // Finishing again starts level 1 anew, and a catch still counts once.
+        Play.Do("send Tutorial Finish", "wait 10", "down 540 960", "move 545 960", "wait 0.7", "up", "wait 1.4");
+        PutUnderThePlayer(Grounded().Take(1).ToList());
+        Play.Do("wait 0.2");
+        Assert.Equal("10", Play.Text("Score"));
+        Assert.Equal(1f / 3f, Named("ProgressBar").GetComponent<Image>().fillAmount, 3);
+        Assert.Equal("1", Play.Text("LevelText"));
     }
 
     [Fact]

@@ -41,6 +41,8 @@ namespace Assets.Game.Scripts.Entities
 			if (_currentLevel == 0)
 				_currentLevel = 1;
 
+			Player.instance.CaughtPigeons -= OnCaughtPigeons;
+			Player.instance.CaughtBoss -= OnBossCaought;
 			Player.instance.CaughtPigeons += OnCaughtPigeons;
 			Player.instance.CaughtBoss += OnBossCaought;
 

@@ -152,6 +152,10 @@ public static class Commands
             Console.WriteLine("text " + text.name + ": " + Flat(text.text) + (text.color.a > 0f ? "" : " (transparent)"));
         foreach (var image in Object.FindObjectsOfType<Image>().Where(i => i.sprite != null || i.fillAmount != 1f))
             Console.WriteLine(Format("image {0}: sprite {1}, fill {2:F2}", image.name, image.sprite == null ? "none" : image.sprite.name, image.fillAmount));
+        foreach (var shape in Object.FindObjectsOfType<MeshRenderer>().Where(r => r.name == "ShapeCreator"))
+            Console.WriteLine("colour " + shape.name + ": " + shape.material.color);
+        foreach (var sprite in Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "Stage" || r.name == "Background"))
+            Console.WriteLine("colour " + sprite.name + ": " + sprite.color);
         var saved = PlayerProgression.LoadPlayerProgress();
         Console.WriteLine(Format("saved: level {0}, best {1}, tutorial done {2}, currency {3}, sound {4}; volume {5}",
             saved.Level, saved.HighScore, saved.DidTurorial, saved.Currency, PlayerPrefs.GetInt("SoundSettings", 1), AudioListener.volume));

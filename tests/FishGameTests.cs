@@ -24,6 +24,8 @@ public class FishGameTests
             Play.Do("wait 0.2");
         Assert.Equal("40", Play.Text("ScorePopup"));
         Play.Do("wait 0.6");
+        var verdict = Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name == "ShapeCreator").material.color;
+        Assert.Equal((0f, 1f, 0f), (verdict.r, verdict.g, verdict.b));
         var merged = Assert.Single(Swimming(), f => f.Size > 1);
         Assert.Equal(2, merged.Size);
         Assert.True(merged.transform.localScale.x > 1f);

@@ -111,7 +111,7 @@ public class FishSpawner : MonoSingleton<FishSpawner>
         {
             if (f == null || f.CompareTag("Corner"))
                 continue;
-            if (f.isRock==true)
+            if (f.isRock==true || f.Group == Fish.BadFishGroup)
             {
                 continue;
             }
@@ -195,6 +195,8 @@ public class FishSpawner : MonoSingleton<FishSpawner>
         var rock = Instantiate(_rockPrefab, transform);
         Collider2D collider = rock.GetComponent<Collider2D>();
         rock.transform.position = pos;
+        // Collider bounds follow a moved transform only once physics syncs it.
+        Physics2D.SyncTransforms();
         if (rocksColliders.Count > 0)
         {
             // Keeps picking new positions until the rock overlaps none already placed; with too
@@ -202,6 +204,7 @@ public class FishSpawner : MonoSingleton<FishSpawner>
             while (rocksColliders.Any(c => c.bounds.Intersects(collider.bounds)))
             {
                 rock.transform.position = RandomRockPosition();
+                Physics2D.SyncTransforms();
             }
         }
         rocksColliders.Add(collider);

@@ -89,6 +89,8 @@ public class PhysicsShapeCreator : MonoBehaviour
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
 
+        // The previous shape's mesh is released before the new one takes its place.
+        Destroy(_filter.mesh);
         _filter.mesh = mesh;
 
         _collider.pathCount = 1;

@@ -78,6 +78,8 @@ public class ScoreGainIndicator : MonoBehaviour
         var biggest = fish.OrderByDescending(f => f.Size).First();
         int score = ScoreLogic.GetScoreFromMatch(fish.Length);
         _followTarget = biggest.transform;
+        // A new match stops any blink still running before showing its own score.
+        StopAllCoroutines();
         StartCoroutine(DisplayScore(score));
         enabled = true;
     }

@@ -253,6 +253,11 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        // Bounds here are read from the transform each time, so there is nothing to sync.
+        public static void SyncTransforms()
+        {
+        }
+
         // A circle swept from origin along direction without end: every collider it touches, seen as a
         // circle (polygons by their bounds), including one touching it at the origin already.
         public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction)

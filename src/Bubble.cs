@@ -33,9 +33,8 @@ public class Bubble : MonoBehaviour
 
     public void StartGrowBubble()
     {
-        // Magnitude of a uniform scale s is s times the square root of 3, so this check trips at x
-        // above about 8.1 for a maxSize of 14. Update uses x itself.
-        if (indicator.transform.localScale.magnitude > maxSize)
+        // A bubble already past maxSize does not grow; like Update, the check reads the x scale.
+        if (indicator.transform.localScale.x > maxSize)
         {
             isGrowing = false;
             return;

@@ -16,4 +16,10 @@ public class LevelData
     public float PigeonTemperVariance = 0;
     
     public int Boss;
+
+    // A copy, so a level can change its values without changing the shared table entry.
+    public LevelData Clone()
+    {
+        return (LevelData)MemberwiseClone();
+    }
 }

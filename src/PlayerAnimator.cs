@@ -40,8 +40,9 @@ public class PlayerAnimator : MonoBehaviour
 
     IEnumerator StopJump(float time)
     {
-        // Realtime wait, so the jump ends after jumpTime seconds even when time scale is changed.
-        yield return new WaitForSecondsRealtime(time);
+        // Scaled wait, like the jump tweens, so the jump ends when they land even while time scale is
+        // changed.
+        yield return new WaitForSeconds(time);
         Player.instance.StopJump();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -84,6 +85,13 @@ public class PigeonGameTests
         Assert.Equal("Boss", Play.Text("LevelText"));
         Assert.Equal("Boss Fight!", Play.Text("LevelNotifier"));
         Play.Do("wait 2");
+        // Escaping and coming back keeps one step loop: the boss's routines never pile up.
+        var boss = Play.Find<Boss>().GetComponent<Pigeon>();
+        for (var i = 0; i < 12; i++)
+        {
+            Play.Do("wait 1");
+            Assert.InRange(Play.Field<ICollection>(boss, "Coroutines").Count, 0, 2);
+        }
 
         Assert.Contains(JumpOntoPigeons(), p => p.IsBoss);
 

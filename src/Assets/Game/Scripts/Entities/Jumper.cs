@@ -67,8 +67,8 @@ namespace Assets.Game.Scripts.Entities
         
         private IEnumerator StopJump(float time)
         {
-            // Landing comes after jumpTime unscaled seconds, regardless of Time.timeScale.
-            yield return new WaitForSecondsRealtime(time);
+            // Landing comes after jumpTime scaled seconds, when the jump tween lands.
+            yield return new WaitForSeconds(time);
             Explode();
         }
 

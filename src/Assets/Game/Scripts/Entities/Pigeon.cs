@@ -54,6 +54,7 @@ namespace Assets.Game.Scripts.Entities
         public bool IsEscaping = false;
         public bool IsBoss;
         Decisions state;
+        Coroutine _stepRoutine;
         
         private enum Decisions
         {
@@ -188,7 +189,7 @@ namespace Assets.Game.Scripts.Entities
             destination = Player.instance.transform.position;
             destination.y = 0;
             state = Decisions.Stroll;
-            StartCoroutine(PerformStep());
+            StartStepping();
         }
 
         void Stroll()
@@ -201,7 +202,7 @@ namespace Assets.Game.Scripts.Entities
             destination = UnityEngine.Random.insideUnitSphere * Stage.instance.StageSize;
             destination.y = 0;
             state = Decisions.Stroll;
-            StartCoroutine(PerformStep());
+            StartStepping();
         }
         
         #pragma warning disable 0414
@@ -222,7 +223,15 @@ namespace Assets.Game.Scripts.Entities
             destination = food[target].transform.position;
             destination.y = 0;
             state = Decisions.GoForFood;
-            StartCoroutine(PerformStep());
+            StartStepping();
+        }
+
+        // One step loop at a time: a new one stops the one before, so escapes and returns don't pile up.
+        void StartStepping()
+        {
+            if (_stepRoutine != null)
+                StopCoroutine(_stepRoutine);
+            _stepRoutine = StartCoroutine(PerformStep());
         }
 
         IEnumerator PerformStep()
@@ -284,7 +293,7 @@ namespace Assets.Game.Scripts.Entities
             }
             else
             {
-                StartCoroutine(PerformStep());
+                StartStepping();
             }
         }
 
@@ -359,7 +368,7 @@ namespace Assets.Game.Scripts.Entities
             target.y = 0;
             destination = target;
             state = Decisions.Stroll;
-            StartCoroutine(PerformStep());
+            StartStepping();
             StartCoroutine(DelayedComeBackIn());
         }
 

@@ -19,6 +19,7 @@ namespace Assets.Game.Scripts.Entities
 		public int CurrentLevel => _currentLevel;
 
 		private Coroutine _spawningRoutine;
+		private Coroutine _levelGenerationRoutine;
 
 		public event Action<int> LevelCompleted;
 		public event Action<int, int> LevelChanged;
@@ -98,7 +99,9 @@ namespace Assets.Game.Scripts.Entities
 
 			if (_spawningRoutine != null)
 				StopCoroutine(_spawningRoutine);
-			StartCoroutine(DelayedLevelGeneration());
+			if (_levelGenerationRoutine != null)
+				StopCoroutine(_levelGenerationRoutine);
+			_levelGenerationRoutine = StartCoroutine(DelayedLevelGeneration());
 		}
 
 		private void ClearPreviousLevel()
@@ -146,7 +149,7 @@ namespace Assets.Game.Scripts.Entities
 			// BOSS LEVEL
 			if (mod == 0)
 			{
-				_currentLevelData = _levels[_levels.Length - 1];
+				_currentLevelData = _levels[_levels.Length - 1].Clone();
 
 				CreateBoss();
 
@@ -156,10 +159,10 @@ namespace Assets.Game.Scripts.Entities
 			}
 			else
 			{
-				_currentLevelData = _levels[mod - 1];
+				_currentLevelData = _levels[mod - 1].Clone();
 
 				// Past the authored table the cap grows with the level, e.g. level 25 gives
-				// round(14 + 2.5) = 17, and the required count is taken from the last entry.
+				// round(14 + 2.5) = 16, and the required count is taken from the last entry.
 				if (_currentLevel >= _levels.Length)
 				{
 					_currentLevelData.MaxPigeonsOnScreen = Mathf.RoundToInt(14f + _currentLevel / 10f);

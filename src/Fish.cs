@@ -113,7 +113,7 @@ public class Fish : MonoBehaviour
         else
         {
             // Rocks take the rock group here because Bind is not called for them.
-            Group = -2;
+            Group = RockGroup;
         }
         _spriteRenderer = GetComponent<SpriteRenderer>();
         var col = _spriteRenderer.color;

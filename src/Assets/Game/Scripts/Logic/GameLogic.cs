@@ -17,7 +17,7 @@ namespace Assets.Game.Scripts.Logic
 
             // A fish in group -1 makes the whole selection bad, and this is checked before the
             // size check, so even a single fish can trigger it.
-            if (fish.Any(f => f.Group == -1))
+            if (fish.Any(f => f.Group == Fish.BadFishGroup))
             {
                 CaughtBadFish?.SafeInvoke();
                 return;

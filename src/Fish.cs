@@ -116,8 +116,6 @@ public class Fish : MonoBehaviour
             Group = RockGroup;
         }
         _spriteRenderer = GetComponent<SpriteRenderer>();
-        var col = _spriteRenderer.color;
-        col.a = 0; 
         StartCoroutine(FadeCor(0, 1));
     }
 

@@ -103,7 +103,7 @@ public class LevelIndicator : MonoSingleton<LevelIndicator>
     private void UpdateProgressBar()
     {
         // The fraction of the level requirement already met. For example, 3 of 12 gives 0.25.
-        _progressBar.fillAmount = (float)currentStatus / (float)requirement;
+        _progressBar.fillAmount = (float)currentStatus / requirement;
     }
 
     private void ResetProgressBar()

@@ -205,7 +205,7 @@ namespace Assets.Game.Scripts.Entities
 			_grandmaAnimator.SetTrigger("land");
 			// Landing force is the bubble size scaled down by 15 and is passed to listeners such
 			// as the camera shake.
-			Landed.Invoke((float)Bubble.instance.BubbleSize / 15);
+			Landed.Invoke(Bubble.instance.BubbleSize / 15);
 			Bubble.instance.Explode();
 
 			var results = TestResults(_explosionCollider);

@@ -71,11 +71,6 @@ namespace UnityEngine
             Broadcast("OnApplicationPause", paused);
         }
 
-        public static void Focus(bool focused)
-        {
-            Broadcast("OnApplicationFocus", focused);
-        }
-
         public static List<AudioSource> TakeStartedSounds()
         {
             var sounds = _startedSounds;
@@ -86,12 +81,6 @@ namespace UnityEngine
         internal static void SoundStarted(AudioSource source)
         {
             _startedSounds.Add(source);
-        }
-
-        public static void Run(float seconds)
-        {
-            for (var i = 0; i < Mathf.RoundToInt(seconds / FrameTime); i++)
-                Step();
         }
 
         public static void Step()

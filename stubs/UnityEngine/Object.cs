@@ -173,11 +173,6 @@ namespace UnityEngine
             return Components.OfType<T>().FirstOrDefault();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return Components.FirstOrDefault(type.IsInstanceOfType);
-        }
-
         public bool CompareTag(string value)
         {
             return tag == value;
@@ -219,11 +214,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
         }
     }
 

@@ -9,16 +9,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
 
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
         internal virtual float WorldRadius => 0f;
     }
 
     public class SphereCollider : Collider
     {
         public float radius = 0.5f;
-
-        public override Bounds bounds => new Bounds(transform.position, Vector3.one * (2f * WorldRadius));
 
         internal override float WorldRadius
         {
@@ -281,7 +277,6 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force,
         Impulse
     }
 

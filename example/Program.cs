@@ -106,7 +106,7 @@ public static class Commands
         }
     }
 
-    // Runs frames as Host.Run does, reporting after each one so that short-lived pop-ups show too.
+    // Steps frames, reporting after each one so that short-lived pop-ups show too.
     static void Frames(int count)
     {
         for (var i = 0; i < count; i++)

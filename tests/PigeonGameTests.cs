@@ -196,11 +196,13 @@ public class PigeonGameTests
     }
 
     [Fact]
-    public void ResumingCountsDownWithTimeFrozenButNotOnTheGameOverScreen()
+    public void PausingMidDragJumpsResumingCountsDownWithTimeFrozenButNotOnTheGameOverScreen()
     {
         StartAt(5);
+        Play.Do("down 540 960", "move 560 960", "wait 1.2");
 
-        Play.Do("pause", "resume");
+        Assert.Contains("sound JumpSound", Log("pause"));
+        Play.Do("resume");
         Assert.Equal("3", Play.Text("Countdown"));
         Assert.Equal(0f, Time.timeScale);
         Play.Do("wait 1.1");

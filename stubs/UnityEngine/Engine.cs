@@ -66,8 +66,10 @@ namespace UnityEngine
             Input.PendingKey = key;
         }
 
+        // Going to the background also takes the focus away; coming back gives it back.
         public static void Pause(bool paused)
         {
+            Broadcast("OnApplicationFocus", !paused);
             Broadcast("OnApplicationPause", paused);
         }
 
